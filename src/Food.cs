@@ -1,5 +1,8 @@
 using System;
 
+// The game's classes are in the Stubs assembly here; in the game it is the game's own assembly.
+[assembly: System.Runtime.CompilerServices.IgnoresAccessChecksTo("Stubs")]
+
 namespace CraftingMenuSorter
 {
     /// <summary>

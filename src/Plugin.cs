@@ -9,8 +9,8 @@ namespace CraftingMenuSorter
     public class Plugin : BaseUnityPlugin
     {
         /// <summary>
-        /// The GUID also names the Harmony instance, so UnpatchSelf removes only this plugin's
-        /// patches.
+        /// The GUID also names the Harmony instance, so UnpatchAll with it removes only this
+        /// plugin's patches.
         /// </summary>
         public const string PluginGUID = "privozo.craftingmenusorter";
         public const string PluginName = "CraftingMenuSorter";
@@ -171,7 +171,9 @@ namespace CraftingMenuSorter
         /// </summary>
         private void OnDestroy()
         {
-            harmony.UnpatchSelf();
+            harmony.UnpatchAll(PluginGUID);
+            // Without the patch nothing would clear the headings of the last layout.
+            SectionLayout.ClearHeadings();
         }
     }
 }

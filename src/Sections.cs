@@ -172,6 +172,14 @@ namespace CraftingMenuSorter
             return text != null ? text.text : "no name text";
         }
 
+        /// <summary>The start of a Debug.LogRecipeRows line: the row's shown name, prefab, item type and skill.</summary>
+        public static string Describe(InventoryGui.RecipeDataPair pair)
+        {
+            ItemDrop.ItemData.SharedData shared = SharedOf(pair);
+            if (shared == null) return RowText(pair) + ", no item";
+            return $"{RowText(pair)}, prefab {pair.Recipe.m_item.name}, {shared.m_itemType}, skill {shared.m_skillType}";
+        }
+
         /// <summary>
         /// Parses an order setting into enum values (case ignored), appended with the defaults that were left out, so a
         /// half-filled setting never loses a section. The alias maps a word of the setting onto the enum's name.
@@ -308,7 +316,7 @@ namespace CraftingMenuSorter
             if (gui != null) Arrange(gui);
         }
 
-        private static void ClearHeadings()
+        public static void ClearHeadings()
         {
             foreach (GameObject heading in headings)
             {
