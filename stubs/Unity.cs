@@ -131,7 +131,7 @@ namespace UnityEngine
         public Vector2 offsetMin;
         private Vector2 size;
 
-        public Rect rect => new Rect { width = size.x, height = size.y };
+        public Rect rect => new Rect { width = size.x };
 
         public void SetSizeWithCurrentAnchors(Axis axis, float value)
         {
@@ -143,7 +143,6 @@ namespace UnityEngine
     public struct Rect
     {
         public float width;
-        public float height;
     }
 
     public struct Vector2
