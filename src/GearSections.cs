@@ -30,7 +30,8 @@ namespace CraftingMenuSorter
                 GearKind kind = shared == null ? GearKind.Misc : KindOf(recipe.m_item.name, shared, casts);
                 ItemDrop[] ingredients = recipe == null ? new ItemDrop[0]
                     : recipe.m_resources.Select(requirement => requirement.m_resItem).Where(item => item != null).ToArray();
-                Biome biome = ingredients.Select(item => Biomes.Of(item.name)).DefaultIfEmpty(Biome.Unknown).Max();
+                Biome[] biomes = ingredients.Select(item => Biomes.Of(item.name)).ToArray();
+                Biome biome = biomes.DefaultIfEmpty(Biome.Unknown).Max();
                 string name = SectionLayout.RowText(rows[i]);
 
                 // A set's pieces share its name and sort by slot, so they stand together, helmet,
@@ -40,7 +41,7 @@ namespace CraftingMenuSorter
 
                 placements[i] = new Placement { Section = order.IndexOf(kind), Value = (float)biome, Name = name };
                 if (Plugin.LogRows.Value)
-                    Plugin.Log.LogInfo($"{SectionLayout.Describe(rows[i])}, ingredients {string.Join(" ", ingredients.Select(item => item.name + " " + Biomes.Of(item.name)))} -> {kind}");
+                    Plugin.Log.LogInfo($"{SectionLayout.Describe(rows[i])}, ingredients {string.Join(" ", ingredients.Select((item, k) => item.name + " " + biomes[k]))} -> {kind}");
             }
             return true;
         }
