@@ -23,6 +23,8 @@ namespace CraftingMenuSorter
             defs = order.Select(Def).ToList();
             placements = new Placement[rows.Count];
             bool anyFood = false;
+            // Logged only when the list is taken, so a gear list logs its rows once, from gear.
+            var log = new List<string>();
             for (int i = 0; i < rows.Count; i++)
             {
                 ItemDrop.ItemData.SharedData shared = SectionLayout.SharedOf(rows[i]);
@@ -39,8 +41,9 @@ namespace CraftingMenuSorter
                 placements[i] = new Placement { Section = order.IndexOf(kind), Value = value, Name = name };
                 if (!Plugin.LogRows.Value) continue;
                 string values = shared == null ? "" : $", health {shared.m_food}, stamina {shared.m_foodStamina}, eitr {shared.m_foodEitr}";
-                Plugin.Log.LogInfo($"{SectionLayout.Describe(rows[i])}{values} -> {kind}");
+                log.Add($"{SectionLayout.Describe(rows[i])}{values} -> {kind}");
             }
+            if (anyFood) log.ForEach(Plugin.Log.LogInfo);
             return anyFood;
         }
 

@@ -1,5 +1,4 @@
-using System;
-using System.IO;
+using System.Collections.Generic;
 using System.Linq;
 using CraftingMenuSorter;
 using TMPro;
@@ -11,29 +10,20 @@ public class FoodTests : HostTest
     [Fact]
     public void TheCauldronIsLaidOutInTheConfiguredOrderWithItsNumbersAndOneLogLinePerRow()
     {
-        TextWriter console = Console.Out;
-        var log = new StringWriter();
-        Console.SetOut(log);
-        try
+        string log = StartLogged("cauldron.txt", "[Food]\nOrder = eitr, Other, Stamina\n[Debug]\nLogRecipeRows = true", out List<string> lines);
+        Assert.Equal(new[]
         {
-            Assert.Equal(new[]
-            {
-                "[-] Magic (1)", "  Yggdrasil porridge  80",
-                "[-] Other (2)", "  Mead base: Tasty", "  Mead base: Minor healing",
-                "[-] Stamina (2)", "  Queens jam  40", "  Carrot soup  45  (can't craft)",
-                "[-] Health (2)", "  Black soup  50", "  Sausages  55  (can't craft)",
-                "[-] Balanced (2)", "  Wolf jerky  33", "  Boar jerky  23",
-            }, Start("cauldron.txt", "[Food]\nOrder = eitr, Other, Stamina\n[Debug]\nLogRecipeRows = true"));
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
+            "[-] Magic (1)", "  Yggdrasil porridge  80",
+            "[-] Other (2)", "  Mead base: Tasty", "  Mead base: Minor healing",
+            "[-] Stamina (2)", "  Queens jam  40", "  Carrot soup  45  (can't craft)",
+            "[-] Health (2)", "  Black soup  50", "  Sausages  55  (can't craft)",
+            "[-] Balanced (2)", "  Wolf jerky  33", "  Boar jerky  23",
+        }, lines);
 
         Assert.Equal(new Color(0.6f, 0.6f, 1f), NumberColor("Yggdrasil porridge"));
         Assert.Equal(new Color(1f, 0.5f, 0.5f), NumberColor("Black soup"));
-        Assert.Equal(9, log.ToString().Split('\n').Count(line => line.Contains(" -> ")));
-        Assert.Contains("Yggdrasil porridge, prefab YggdrasilPorridge, Consumable, skill None, health 27, stamina 13, eitr 80 -> Magic", log.ToString());
+        Assert.Equal(9, log.Split('\n').Count(line => line.Contains(" -> ")));
+        Assert.Contains("Yggdrasil porridge, prefab YggdrasilPorridge, Consumable, skill None, health 27, stamina 13, eitr 80 -> Magic", log);
     }
 
     [Fact]

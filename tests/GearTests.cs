@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using CraftingMenuSorter;
 using Xunit;
 using ItemType = ItemDrop.ItemData.ItemType;
@@ -6,8 +8,9 @@ using SkillType = Skills.SkillType;
 public class GearTests : HostTest
 {
     [Fact]
-    public void TheForgeIsLaidOutByKindInTheConfiguredOrderNewestBiomeFirst()
+    public void TheForgeIsLaidOutByKindInTheConfiguredOrderNewestBiomeFirstWithOneLogLinePerRow()
     {
+        string log = StartLogged("forge.txt", "[Gear]\nOrder = misc, Armor\n[Debug]\nLogRecipeRows = true", out List<string> lines);
         Assert.Equal(new[]
         {
             "[-] Misc (2)", "  Bronze nails", "  Iron nails",
@@ -17,7 +20,9 @@ public class GearTests : HostTest
             "[-] Shields (1)", "  Bronze buckler",
             "[-] Tools (1)", "  Bronze axe",
             "[-] Casts (1)", "  Sword cast",
-        }, Start("forge.txt", "[Gear]\nOrder = misc, Armor"));
+        }, lines);
+        Assert.Equal(12, log.Split('\n').Count(line => line.Contains(" -> ")));
+        Assert.Contains("Iron sword, prefab SwordIron, OneHandedWeapon, skill Swords, ingredients Iron Swamp Wood Meadows LeatherScraps Meadows -> OneHanded", log);
     }
 
     [Fact]

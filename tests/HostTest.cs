@@ -28,6 +28,23 @@ public abstract class HostTest : IDisposable
         return Host.Lines();
     }
 
+    /// <summary>Starts as Start does and returns the console output meanwhile, where the plug-in logs.</summary>
+    protected static string StartLogged(string stationFile, string config, out List<string> lines)
+    {
+        TextWriter console = Console.Out;
+        var log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            lines = Start(stationFile, config);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return log.ToString();
+    }
+
     protected static string Station(params string[] lines)
     {
         string path = Path.GetTempFileName();
