@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using HarmonyLib;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
