@@ -289,8 +289,7 @@ namespace CraftingMenuSorter
         {
             if (row == null || name == null) return;
 
-            Transform child = row.Find(IconObject);
-            RectTransform icon = child != null ? child as RectTransform : null;
+            RectTransform icon = row.Find(IconObject) as RectTransform;
             if (icon == null) return;
 
             float width = row.rect.width;
